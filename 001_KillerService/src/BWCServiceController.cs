@@ -45,18 +45,18 @@ namespace KillerService
 
         private static IBandwidthControlManager _pIBandwidthControlManager = null;
         private static IFactoryManager _pIFactoryManager = null;
-        private static IRulesManager _pIRulesManager = null;
-        private static ICategoriesManager _pICategoriesManager = null;
-        private static INetworkManager _pINetworkManager = null;
-        private static IConfigurationManager _pIConfigurationManager = null;
-        private static ISpeedTestManager _pISpeedTestManager = null;
-        private static IServiceManager _pIServiceManager = null;
-        private static IConfigurationFileManager _pIConfigurationFileManager = null;
-        private static IMultiInterfaceManager _pIMultiInterfaceManager = null;
+        private static KillerNetworkServiceLib.IRulesManager _pIRulesManager = null;
+        private static KillerNetworkServiceLib.ICategoriesManager _pICategoriesManager = null;
+        private static KillerNetworkServiceLib.INetworkManager _pINetworkManager = null;
+        private static KillerNetworkServiceLib.IConfigurationManager _pIConfigurationManager = null;
+        private static KillerNetworkServiceLib.ISpeedTestManager _pISpeedTestManager = null;
+        private static KillerNetworkServiceLib.IServiceManager _pIServiceManager = null;
+        private static KillerNetworkServiceLib.IConfigurationFileManager _pIConfigurationFileManager = null;
+        private static KillerNetworkServiceLib.IMultiInterfaceManager _pIMultiInterfaceManager = null;
         private static IMultiInterfaceRoutingManagerType1 _pIMultiInterfaceRoutingManagerType1 = null;
         private static IMultiInterfaceRoutingManagerType2 _pIMultiInterfaceRoutingManagerType2 = null;
-        private static IActivityManager _pIActivityManager = null;
-        private static IGroupBoostManager _pIGroupBoostManager = null;
+        private static KillerNetworkServiceLib.IActivityManager _pIActivityManager = null;
+        private static KillerNetworkServiceLib.IGroupBoostManager _pIGroupBoostManager = null;
         private static List<INetworkInterfaceInfo> _listNetworkInterfaceInfo = new List<INetworkInterfaceInfo>();
         private static List<INetworkInterfaceInfo> _listNetworkInterfaceInfoCurrentlyConnected = new List<INetworkInterfaceInfo>();
         private static List<INetworkInfo> _listNetworkInfo = new List<INetworkInfo>();
@@ -431,16 +431,16 @@ namespace KillerService
                     _pIFactoryManager = (IFactoryManager)_pIBandwidthControlManager.GetFactoryManager();
                     if (_pIFactoryManager != null)
                     {
-                        _pIRulesManager = (IRulesManager)_pIFactoryManager.GetRulesManager();
-                        _pICategoriesManager = (ICategoriesManager)_pIFactoryManager.GetCategoriesManager();
-                        _pINetworkManager = (INetworkManager)_pIFactoryManager.GetNetworkManager();
-                        _pIConfigurationManager = (IConfigurationManager)_pIFactoryManager.GetConfigurationManager();
-                        _pISpeedTestManager = (ISpeedTestManager)_pIFactoryManager.GetSpeedTestManager();
-                        _pIServiceManager = (IServiceManager)_pIFactoryManager.GetServiceManager();
-                        _pIConfigurationFileManager = (IConfigurationFileManager)_pIFactoryManager.GetConfigurationFileManager();
-                        _pIMultiInterfaceManager = (IMultiInterfaceManager)_pIFactoryManager.GetMultiInterfaceManager();
-                        _pIActivityManager = (IActivityManager)_pIFactoryManager.GetActivityManager();
-                        _pIGroupBoostManager = (IGroupBoostManager)_pIFactoryManager.GetGroupBoostManager();
+                        _pIRulesManager = (KillerNetworkServiceLib.IRulesManager)_pIFactoryManager.GetRulesManager();
+                        _pICategoriesManager = (KillerNetworkServiceLib.ICategoriesManager)_pIFactoryManager.GetCategoriesManager();
+                        _pINetworkManager = (KillerNetworkServiceLib.INetworkManager)_pIFactoryManager.GetNetworkManager();
+                        _pIConfigurationManager = (KillerNetworkServiceLib.IConfigurationManager)_pIFactoryManager.GetConfigurationManager();
+                        _pISpeedTestManager = (KillerNetworkServiceLib.ISpeedTestManager)_pIFactoryManager.GetSpeedTestManager();
+                        _pIServiceManager = (KillerNetworkServiceLib.IServiceManager)_pIFactoryManager.GetServiceManager();
+                        _pIConfigurationFileManager = (KillerNetworkServiceLib.IConfigurationFileManager)_pIFactoryManager.GetConfigurationFileManager();
+                        _pIMultiInterfaceManager = (KillerNetworkServiceLib.IMultiInterfaceManager)_pIFactoryManager.GetMultiInterfaceManager();
+                        _pIActivityManager = (KillerNetworkServiceLib.IActivityManager)_pIFactoryManager.GetActivityManager();
+                        _pIGroupBoostManager = (KillerNetworkServiceLib.IGroupBoostManager)_pIFactoryManager.GetGroupBoostManager();
                         if (_pIMultiInterfaceManager != null)
                         {
                             // Only the routing manager matching the service's reported type is

@@ -1,0 +1,27 @@
+namespace KillerService
+{
+    public interface IConfigurationFileManager
+    {
+        bool GetCurrentProfile(out string strProfile);
+        bool SetCurrentProfile(string strProfile);
+        bool DownloadDataFiles();
+    }
+
+    internal class ConfigurationFileManager : IConfigurationFileManager
+    {
+        public bool GetCurrentProfile(out string strProfile)
+        {
+            return BWCServiceController.GetCurrentProfile(out strProfile, true);
+        }
+
+        public bool SetCurrentProfile(string strProfile)
+        {
+            return BWCServiceController.SetCurrentProfile(strProfile, true);
+        }
+
+        public bool DownloadDataFiles()
+        {
+            return BWCServiceController.DownloadDataFiles(true);
+        }
+    }
+}
