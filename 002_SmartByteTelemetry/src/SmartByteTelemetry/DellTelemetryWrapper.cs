@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using System.IO;
-using RNUtils.Net;
 
 using Dell.Pla.P1.MessageClient;
 

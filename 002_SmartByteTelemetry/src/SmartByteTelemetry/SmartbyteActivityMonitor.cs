@@ -121,7 +121,7 @@ namespace SmartByteTelemetry
                     // analysis is simply lost.
                     try
                     {
-                        _IKillerNetworkService.ConfigurationManager.GetBandwidthControlEnabled(ref _bBandwidthControlEnabled);
+                        _IKillerNetworkService.ConfigurationManager.GetBandwidthControlEnabled(out _bBandwidthControlEnabled);
                         if (_bBandwidthControlEnabled)
                         {
                             // update all the data
@@ -344,7 +344,7 @@ namespace SmartByteTelemetry
                     if (_form != null)
                     {
 
-                        _form.LogAndSendMessage(TorritixTelemetryWrapper.eEventID.SmartByte_SettingsChanged, 
+                        _form.LogAndSendMessage(DellTelemetryWrapper.eEventID.SmartByte_SettingsChanged, 
                             Form1.StringArrayToDictionary(new string[] {"BandwidthChanged=True", "NewD="+ lDownload_BytesPerSec.ToString(), 
                             "NewU=" + lUpload_BytesPerSec.ToString()}));
                       _dateTimeLastReported_BandwidthChanged = DateTime.Now;
@@ -395,7 +395,7 @@ namespace SmartByteTelemetry
                 if (lPercent > _lPercentDownloadToReport && bReceivingTrafficFromMultiplePriorities &&
                     _form != null && ts.TotalSeconds > SmartbyteActivityMonitor.GetSecondsReportingFrequency())
                 {
-                    _form.LogAndSendMessage(TorritixTelemetryWrapper.eEventID.Over90BandwidthPercentUsage, Form1.StringArrayToDictionary(new string[] {
+                    _form.LogAndSendMessage(DellTelemetryWrapper.eEventID.Over90BandwidthPercentUsage, Form1.StringArrayToDictionary(new string[] {
                         "AdditionalData1=90%"}));
                     _dateTimeLastReported_Over90BandwidthPercentUsage = DateTime.Now;
 
