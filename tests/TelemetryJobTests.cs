@@ -82,7 +82,7 @@ namespace Tests
             File.WriteAllText(_program.UserConfig(), strUserConfig.Replace("<value>1.0.0.0</value>", "<value>0.9</value>"));
             _program.Start();
             _program.WaitFor(n => n.Count >= 5);
-            Assert.Equal(new[] { "Upgrade", "OldVer=0.9 NewVer=1.0.0.0" }, _program.Queue()[3]);
+            Assert.Equal(new[] { "Upgrade", "OldVer=0.9 NewVer=1.0.0.0" }, _program.Queue()[3].Skip(1).Take(2));
             Assert.Equal("Heartbeat", _program.Names()[4]);
         }
 
@@ -114,7 +114,7 @@ namespace Tests
                 "SmartByte_UserSpeedTestRun Down=250",
                 "SmartByte_UserBWSet Down=100",
                 "Uninstall "
-            }, _program.Queue().Skip(2).Where(e => e[0] != "Over90BandwidthPercentUsage").Select(e => e[0] + " " + e[1]));
+            }, _program.Queue().Skip(2).Where(e => e[1] != "Over90BandwidthPercentUsage").Select(e => e[1] + " " + e[2]));
         }
 
         [Fact]
@@ -127,8 +127,8 @@ namespace Tests
             _program.State.Save();
             _program.WaitFor(n => n.Contains("SmartByte_SettingsChanged"));
             List<string[]> listQueue = _program.Queue();
-            Assert.Contains(listQueue, e => e[0] == "SmartByte_SettingsChanged" && e[1] == "BandwidthChanged=True NewD=5000000 NewU=1250000");
-            Assert.Contains(listQueue, e => e[0] == "Over90BandwidthPercentUsage" && e[1] == "AdditionalData1=90%");
+            Assert.Contains(listQueue, e => e[1] == "SmartByte_SettingsChanged" && e[2] == "BandwidthChanged=True NewD=5000000 NewU=1250000");
+            Assert.Contains(listQueue, e => e[1] == "Over90BandwidthPercentUsage" && e[2] == "AdditionalData1=90%");
         }
 
         [Fact]

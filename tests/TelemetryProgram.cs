@@ -41,7 +41,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// The queued events, each as { name, metadata }.
+        /// The queued events, each as { time, name, metadata }.
         /// </summary>
         public List<string[]> Queue()
         {
@@ -49,11 +49,11 @@ namespace Tests
             using (FileStream stream = new FileStream(QueuePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (StreamReader reader = new StreamReader(stream))
             {
-                return reader.ReadToEnd().Split('\n').Where(l => l != "").Select(l => l.Split('\t').Skip(1).Take(2).ToArray()).ToList();
+                return reader.ReadToEnd().Split('\n').Where(l => l != "").Select(l => l.Split('\t')).ToList();
             }
         }
 
-        public List<string> Names() { return Queue().Select(e => e[0]).ToList(); }
+        public List<string> Names() { return Queue().Select(e => e[1]).ToList(); }
 
         public List<string> WaitFor(Func<List<string>, bool> done, int iSeconds = 20)
         {
