@@ -203,13 +203,16 @@ namespace Tests
             networkManager.NetworkInterfaceConnected += (s, e) => { lock (listEvents) listEvents.Add("connected " + e.MACAddress); };
             home.BandwidthDown = 1000000;
             Assert.True(networkManager.SetNetworkInfoLimits(home));
+            for (int i = 0; i < 100 && listEvents.Count < 1; i++) Thread.Sleep(50);
+            Assert.Equal(1000000, networkManager.GetCurrentlyConnectedNetworkInfoList().Single().BandwidthDown);
             State.Reload();
             State.Find("Adapters", "AA:00:00:00:00:02").SetAttributeValue("Connected", true);
             State.Save();
-            networkManager.RefreshCachedData();
+            string strProfile;
+            Service.ConfigurationFileManager.GetCurrentProfile(out strProfile);
             for (int i = 0; i < 100 && listEvents.Count < 2; i++) Thread.Sleep(50);
-            Assert.Equal(new[] { "changed 00:11:22:33:44:55", "connected AA:00:00:00:00:02" }, listEvents.OrderBy(e => e));
-            Assert.Equal(1000000, networkManager.GetCurrentlyConnectedNetworkInfoList().Single().BandwidthDown);
+            Assert.Equal(new[] { "changed 00:11:22:33:44:55", "connected AA:00:00:00:00:02" }, listEvents);
+            Assert.True(networkManager.GetNetworkInterfaceInfoList().Single(n => n.MACAddress == "AA:00:00:00:00:02").Connected);
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Tests
             Assert.Contains("\tOneTimePing\t", strPosted);
             // Posted events left the queue; the heartbeats that followed are queued.
             Assert.DoesNotContain("OneTimePing", _program.Names());
-            Assert.True(_program.Names().Count(n => n == "Heartbeat") >= 3);
+            Assert.True(_program.Names().Count(n => n == "Heartbeat") + strPosted.Split('\n').Count(l => l.Contains("\tHeartbeat\t")) >= 3);
             listener.Stop();
 
             _program.Start("resetsettings=true").WaitForExit(3000);

@@ -31,6 +31,7 @@ namespace Dell.Pla.P1.MessageClient
         private static QueueMessageClient _instance;
         private static readonly object _lock = new object();
         private Timer _timer;
+        private readonly object _timerLock = new object();
 
         public MessageClientConfiguration Configuration { get; private set; }
 
@@ -110,6 +111,20 @@ namespace Dell.Pla.P1.MessageClient
         /// and a failed post leaves them all for the next turn.
         /// </summary>
         private void Post()
+        {
+            // A post still waiting for the endpoint keeps the next turn from sending the same lines.
+            if (!Monitor.TryEnter(_timerLock)) return;
+            try
+            {
+                PostQueue();
+            }
+            finally
+            {
+                Monitor.Exit(_timerLock);
+            }
+        }
+
+        private void PostQueue()
         {
             string[] strArrayLines;
             lock (_lock)
