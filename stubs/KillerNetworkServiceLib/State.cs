@@ -93,7 +93,7 @@ namespace KillerNetworkServiceLib
         }
         public class Win32Service
         {
-            [XmlAttribute] public string Name; [XmlAttribute] public string Description = ""; [XmlAttribute] public int Type = 16; [XmlAttribute] public int State = 1; [XmlAttribute] public int StartType = 3;
+            [XmlAttribute] public string Name; [XmlAttribute] public string Description = ""; [XmlAttribute] public int Type = 16; [XmlAttribute] public int State = 1;
         }
         public class SpeedTestServer
         {
