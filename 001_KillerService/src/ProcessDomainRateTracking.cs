@@ -49,13 +49,14 @@ namespace KillerService
             Dictionary<string, IProcessDomainInfo> dictionaryCurrent = new Dictionary<string, IProcessDomainInfo>();
             foreach (IProcessDomainInfo processDomainInfo in listProcessDomainInfo)
             {
+                string strKey = Key(processDomainInfo);
                 IProcessDomainInfo processDomainInfoPrevious;
-                if (_dictionaryPrevious != null && _dictionaryPrevious.TryGetValue(Key(processDomainInfo), out processDomainInfoPrevious))
+                if (_dictionaryPrevious != null && _dictionaryPrevious.TryGetValue(strKey, out processDomainInfoPrevious))
                 {
                     processDomainInfo.BandwidthUp = ((BandwidthInfo)processDomainInfoPrevious.BandwidthUp).Next((BandwidthInfo)processDomainInfo.BandwidthUp);
                     processDomainInfo.BandwidthDown = ((BandwidthInfo)processDomainInfoPrevious.BandwidthDown).Next((BandwidthInfo)processDomainInfo.BandwidthDown);
                 }
-                dictionaryCurrent[Key(processDomainInfo)] = processDomainInfo;
+                dictionaryCurrent[strKey] = processDomainInfo;
             }
             _dictionaryPrevious = dictionaryCurrent;
             return listProcessDomainInfo;
