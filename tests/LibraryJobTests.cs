@@ -136,6 +136,14 @@ namespace Tests
             int iUp, iDown;
             Assert.True(Service.RulesManager.GetCurrentPercentageBandwidthUsage(game, out iUp, out iDown));
             Assert.InRange(iDown, 43, 53);
+            // With a limit of zero, or none (-1 with no default either), there is no percentage.
+            State.Reload();
+            State.Find("Networks", "Home").SetAttributeValue("BandwidthDown", 0);
+            State.Find("Networks", "Home").SetAttributeValue("BandwidthUp", -1);
+            State.Set("DefaultBandwidthUp", -1);
+            Service.NetworkManager.RefreshCachedData();
+            Assert.True(Service.RulesManager.GetCurrentPercentageBandwidthUsage(game, out iUp, out iDown));
+            Assert.Equal(new[] { 0, 0 }, new[] { iUp, iDown });
 
             List<string> listDomains;
             Assert.True(Service.RulesManager.GetRecentDomainList(out listDomains));

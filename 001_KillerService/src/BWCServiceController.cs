@@ -303,10 +303,10 @@ namespace KillerService
             // This map is local on purpose. It lives only long enough to link adapters to networks
             // through their shared gateway ID.
             Dictionary<Int32, INetworkInfo> dictionaryGatewayIDToNetworkInfo = new Dictionary<Int32, INetworkInfo>();
-            lock (_listNetworkInfo)
+            lock (ServiceConnection._lock)
             {
                 // The cached field is replaced by the freshly built list from the service, not
-                // updated in place.
+                // updated in place, so the lock is the connection's and not the list's.
                 bSuccess = GetNetworkInfoList(out _listNetworkInfo, true);
                 if (bSuccess && _listNetworkInfo != null)
                 {
@@ -354,7 +354,7 @@ namespace KillerService
                     }
                 }
             }
-            lock (_listNetworkInterfaceInfo)
+            lock (ServiceConnection._lock)
             {
                 bSuccess = GetNetworkInterfaceList(out _listNetworkInterfaceInfo);
                 if (bSuccess && _listNetworkInterfaceInfo != null)
@@ -380,11 +380,11 @@ namespace KillerService
 
         /// <summary>
         /// Used when a connection attempt fails, so callers never read lists left over from an
-        /// earlier connection. Each collection is cleared under its own lock.
+        /// earlier connection. Each collection is cleared under the lock that its refresh takes.
         /// </summary>
         private static void ClearCachedData()
         {
-            lock (_listNetworkInfo)
+            lock (ServiceConnection._lock)
             {
                 _listNetworkInfo.Clear();
             }
@@ -392,7 +392,7 @@ namespace KillerService
             {
                 _listNetworkInfoCurrentlyConnected.Clear();
             }
-            lock (_listNetworkInterfaceInfo)
+            lock (ServiceConnection._lock)
             {
                 _listNetworkInterfaceInfo.Clear();
             }
@@ -3913,27 +3913,40 @@ namespace KillerService
         }
 
         /// <summary>
-        /// Each getter returns a copy of the cached list, so callers can enumerate it while a
-        /// refresh replaces the cache.
+        /// Each getter returns a copy of the cached list, taken under the lock that the refresh
+        /// holds while it rebuilds that list, so callers can enumerate it while a refresh replaces
+        /// the cache.
         /// </summary>
         internal static List<INetworkInfo> GetNetworkInfoList()
         {
-            return _listNetworkInfo.ToList();
+            lock (ServiceConnection._lock)
+            {
+                return _listNetworkInfo.ToList();
+            }
         }
 
         internal static List<INetworkInterfaceInfo> GetNetworkInterfaceInfoList()
         {
-            return _listNetworkInterfaceInfo.ToList();
+            lock (ServiceConnection._lock)
+            {
+                return _listNetworkInterfaceInfo.ToList();
+            }
         }
 
         internal static List<INetworkInfo> GetCurrentlyConnectedNetworkInfoList()
         {
-            return _listNetworkInfoCurrentlyConnected.ToList();
+            lock (_listNetworkInfoCurrentlyConnected)
+            {
+                return _listNetworkInfoCurrentlyConnected.ToList();
+            }
         }
 
         internal static List<INetworkInterfaceInfo> GetCurrentlyConnectedNetworkInterfaceInfoList()
         {
-            return _listNetworkInterfaceInfoCurrentlyConnected.ToList();
+            lock (_listNetworkInterfaceInfoCurrentlyConnected)
+            {
+                return _listNetworkInterfaceInfoCurrentlyConnected.ToList();
+            }
         }
         /// <summary>
         /// Returns -1 and false when the device has no mapped network.
@@ -4000,9 +4013,16 @@ namespace KillerService
                     if (bSuccess)
                     {
                         // Usage is the current rate as a whole-number percentage of the limit.
-                        // Example: a rate of 250 against a limit of 1000 gives 25.
-                        iCurrentPercentageBandwidthUsageUp = (int)(((processDomainInfo.BandwidthUp.Rate * 100) / lUploadLimit));
-                        iCurrentPercentageBandwidthUsageDown = (int)((processDomainInfo.BandwidthDown.Rate * 100) / lDownloadLimit);
+                        // Example: a rate of 250 against a limit of 1000 gives 25. A limit of 0,
+                        // or -1 for none, leaves the usage at 0.
+                        if (lUploadLimit > 0)
+                        {
+                            iCurrentPercentageBandwidthUsageUp = (int)(((processDomainInfo.BandwidthUp.Rate * 100) / lUploadLimit));
+                        }
+                        if (lDownloadLimit > 0)
+                        {
+                            iCurrentPercentageBandwidthUsageDown = (int)((processDomainInfo.BandwidthDown.Rate * 100) / lDownloadLimit);
+                        }
                     }
                 }
             }

@@ -45,8 +45,8 @@ namespace KillerService
 
 		internal KillerNetworkService()
 		{
-			// The subscription is never removed, so the static event keeps this instance reachable
-			// for as long as the controller's event lives.
+			// Shutdown removes the subscription, so the static event no longer keeps this instance
+			// reachable, and Initialize makes it again.
 			BWCServiceController.ServiceConnectionChangedState += new EventHandler<ServiceConnectionStateEventArgs>(BWCServiceController_ServiceConnectionChangedState);
 		}
 
@@ -213,11 +213,14 @@ namespace KillerService
 		/// </summary>
 		public bool Initialize()
 		{
+			BWCServiceController.ServiceConnectionChangedState -= BWCServiceController_ServiceConnectionChangedState;
+			BWCServiceController.ServiceConnectionChangedState += BWCServiceController_ServiceConnectionChangedState;
 			return BWCServiceController.Initialize();
 		}
 
 		public void Shutdown()
 		{
+			BWCServiceController.ServiceConnectionChangedState -= BWCServiceController_ServiceConnectionChangedState;
 			BWCServiceController.Shutdown();
 		}
 

@@ -10,7 +10,11 @@ namespace KillerService
     {
         internal static event EventHandler<ServiceConnectionStateEventArgs> ServiceConnectionChangedState;
 
-        private static readonly object _lock = new object();
+        /// <summary>
+        /// BWCServiceController also holds it while it rebuilds, clears or copies the cached network
+        /// and adapter lists, which its refresh replaces, so a refresh and a reconnect never interleave.
+        /// </summary>
+        internal static readonly object _lock = new object();
 
         /// <summary>
         /// Releases any old connection first, so a reconnect always starts from fresh interfaces.
