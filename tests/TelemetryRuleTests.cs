@@ -1,7 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml.Linq;
+using KillerService;
+using SmartByteTelemetry;
 using Xunit;
 
 namespace Tests
@@ -63,6 +67,60 @@ namespace Tests
             Assert.True((dtArrayReports[1] - dtArrayReports[0]).TotalSeconds > 2);
             // Nothing is reported during the first interval after start-up.
             Assert.True((dtArrayReports[0] - DateTime.Parse(_program.Queue()[0][0])).TotalSeconds > 2);
+        }
+
+        /// <summary>
+        /// Another caller in the program's process sees the service go and come back at once: the
+        /// monitor, told to stop by the first, polls again after the second.
+        /// </summary>
+        [Fact]
+        public void MonitoringGoesOnWhenTheServiceReturnsWithinASecond()
+        {
+            Type typeMonitor = typeof(Form1).Assembly.GetType("SmartByteTelemetry.SmartbyteActivityMonitor");
+            typeMonitor.GetMethod("SetSecondsReportingFrequency").Invoke(null, new object[] { 1 });
+            Form1 form = new Form1(false);
+            // Named apart from the program's window, which other tests send messages to.
+            form.Text = "Form1 under test";
+            form.InitializeMonitoring();
+            form.Show();
+            form.Hide();
+            IKillerNetworkService service = KillerNetworkServiceFactory.CreateService();
+            try
+            {
+                Assert.True(ReportedInProcessAfter(DateTime.Now));
+                string strProfile;
+                File.Delete(_program.State.FilePath);
+                Assert.False(service.ConfigurationFileManager.GetCurrentProfile(out strProfile));
+                _program.State.Save();
+                Assert.True(service.Initialize());
+                // Later than a pass that was already under way.
+                Assert.True(ReportedInProcessAfter(DateTime.Now.AddSeconds(2)));
+            }
+            finally
+            {
+                service.Shutdown();
+                form.Close();
+                typeMonitor.GetMethod("SetSecondsReportingFrequency").Invoke(null, new object[] { 600 });
+            }
+        }
+
+        /// <summary>
+        /// Whether this process queues a high-usage report made after the given time, within six seconds.
+        /// </summary>
+        private static bool ReportedInProcessAfter(DateTime dtAfter)
+        {
+            string strQueue = Path.Combine(Path.GetTempPath(), "telemetry-queue.txt");
+            for (DateTime dtEnd = DateTime.Now.AddSeconds(6); DateTime.Now < dtEnd; Thread.Sleep(100))
+            {
+                Application.DoEvents();
+                using (FileStream stream = new FileStream(strQueue, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite))
+                using (StreamReader reader = new StreamReader(stream))
+                {
+                    if (reader.ReadToEnd().Split('\n').Select(l => l.Split('\t')).Any(e => e.Length > 1 && e[1] == "Over90BandwidthPercentUsage" && DateTime.Parse(e[0]) > dtAfter))
+                        return true;
+                }
+            }
+            return false;
         }
 
         [Fact]

@@ -18,10 +18,13 @@ namespace KillerUtils
 
     /// <summary>
     /// A BackgroundWorker that may be started again while it runs: that start leaves the running
-    /// work alone instead of throwing.
+    /// work alone instead of throwing. A start while a cancellation is pending is not lost: the
+    /// work runs again once the cancelled run has ended.
     /// </summary>
     public class KillerBackgroundWorker : BackgroundWorker
     {
+        private bool _bRunAgain = false;
+
         public new void RunWorkerAsync()
         {
             lock (this)
@@ -29,6 +32,32 @@ namespace KillerUtils
                 if (!IsBusy)
                 {
                     base.RunWorkerAsync();
+                }
+                else if (CancellationPending)
+                {
+                    _bRunAgain = true;
+                }
+            }
+        }
+
+        public new void CancelAsync()
+        {
+            lock (this)
+            {
+                _bRunAgain = false;
+                base.CancelAsync();
+            }
+        }
+
+        protected override void OnRunWorkerCompleted(RunWorkerCompletedEventArgs e)
+        {
+            base.OnRunWorkerCompleted(e);
+            lock (this)
+            {
+                if (_bRunAgain)
+                {
+                    _bRunAgain = false;
+                    RunWorkerAsync();
                 }
             }
         }

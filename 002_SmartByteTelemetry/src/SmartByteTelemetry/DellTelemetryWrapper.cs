@@ -175,12 +175,14 @@ namespace SmartByteTelemetry
             bool bSuccess = false;
             try
             {
-                // bSuccess becomes true even when CheckInitialize returns false. The send is also
-                // async, so true only means no exception was thrown synchronously, not that the
-                // event was delivered.
+                // Without a client nothing is sent and false is returned. The send is async, so
+                // true only means no exception was thrown synchronously, not that the event was
+                // delivered.
                 if (CheckInitialize())
+                {
                     _client.OneTimePingAsync();
-                bSuccess = true;
+                    bSuccess = true;
+                }
             }
             catch(Exception eX)
             {
@@ -203,8 +205,10 @@ namespace SmartByteTelemetry
             try
             {
                 if (CheckInitialize())
+                {
                     _client.HeartbeatAsync();
-                bSuccess = true;
+                    bSuccess = true;
+                }
             }
             catch (Exception eX)
             {

@@ -87,8 +87,10 @@ namespace SmartByteTelemetry
                         var watcher = new FileSystemWatcher(fileInfo.Directory.FullName, fileInfo.Name);
 
                         File.Delete(strFilespec);
-                        if (File.Exists(strFilespec))
-                            watcher.WaitForChanged(WatcherChangeTypes.Deleted);
+                        // The wait is bounded and the file checked again, since a delete that
+                        // completes just before the wait starts raises no event to wait for.
+                        while (File.Exists(strFilespec))
+                            watcher.WaitForChanged(WatcherChangeTypes.Deleted, 1000);
 
                         // Restart starts a fresh process, which rebuilds the settings from their
                         // defaults. Exit ends this process immediately.

@@ -130,11 +130,11 @@ namespace SmartByteTelemetry
                             // update the connected network information
                             UpdateConnectedNetworkInformation();
 
-                            lock (_listProcessDomainInfo)
+                            // The fetch replaces the list, so the lock is taken on the
+                            // dictionary, which stays; it is held through AnalyzeActivity and
+                            // ServiceDisconnected takes it to clear the list.
+                            lock (_dictionaryNameToProcessDomainInfo)
                             {
-                                // The lock is held through AnalyzeActivity, so
-                                // ServiceDisconnected's Clear of this list is the only unguarded
-                                // access to it.
                                 if (_IKillerNetworkService.RulesManager.GetProcessDomainlist(true, ref _listProcessDomainInfo))
                                 {
                                     AnalyzeActivity();
@@ -180,6 +180,7 @@ namespace SmartByteTelemetry
         }
         public void Shutdown()
         {
+            _IKillerNetworkService.ServiceConnectionChangedState -= Service_ConnectionChangedState;
             StopBackgroundThread();
         }
         private void StartBackgroundThread()
@@ -196,11 +197,15 @@ namespace SmartByteTelemetry
             StartBackgroundThread();
         }
         /// <summary>
-        /// The list is cleared before the stop request, while the worker may still be mid-pass.
+        /// The list is cleared before the stop request, once the worker is out of its pass's
+        /// analysis.
         /// </summary>
         private void ServiceDisconnected()
         {
-            _listProcessDomainInfo.Clear();
+            lock (_dictionaryNameToProcessDomainInfo)
+            {
+                _listProcessDomainInfo.Clear();
+            }
             StopBackgroundThread();
         }
         private void Service_ConnectionChangedState(object sender, ServiceConnectionStateEventArgs serviceconnectionStateEventArgs)
