@@ -43,10 +43,15 @@ namespace Tests
         /// <summary>
         /// The queued events, each as { time, name, metadata }.
         /// </summary>
-        public List<string[]> Queue()
+        public List<string[]> Queue() { return ReadQueue(QueuePath); }
+
+        /// <summary>
+        /// The events queued in a telemetry queue file, also one that a form in the test process fills.
+        /// </summary>
+        public static List<string[]> ReadQueue(string strQueuePath)
         {
-            if (!File.Exists(QueuePath)) return new List<string[]>();
-            using (FileStream stream = new FileStream(QueuePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            if (!File.Exists(strQueuePath)) return new List<string[]>();
+            using (FileStream stream = new FileStream(strQueuePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (StreamReader reader = new StreamReader(stream))
             {
                 return reader.ReadToEnd().Split('\n').Where(l => l != "").Select(l => l.Split('\t')).ToList();

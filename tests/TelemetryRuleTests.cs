@@ -113,12 +113,8 @@ namespace Tests
             for (DateTime dtEnd = DateTime.Now.AddSeconds(6); DateTime.Now < dtEnd; Thread.Sleep(100))
             {
                 Application.DoEvents();
-                using (FileStream stream = new FileStream(strQueue, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite))
-                using (StreamReader reader = new StreamReader(stream))
-                {
-                    if (reader.ReadToEnd().Split('\n').Select(l => l.Split('\t')).Any(e => e.Length > 1 && e[1] == "Over90BandwidthPercentUsage" && DateTime.Parse(e[0]) > dtAfter))
-                        return true;
-                }
+                if (TelemetryProgram.ReadQueue(strQueue).Any(e => e[1] == "Over90BandwidthPercentUsage" && DateTime.Parse(e[0]) > dtAfter))
+                    return true;
             }
             return false;
         }
