@@ -20,7 +20,7 @@ namespace Tests
     public class LibraryJobTests : ServiceTest
     {
         [Fact]
-        public void L1_Connect()
+        public void ConnectsReportsTheVersionAndShutsDown()
         {
             IKillerNetworkService service = KillerNetworkServiceFactory.CreateService();
             List<bool> listStates = new List<bool>();
@@ -37,7 +37,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_Configuration()
+        public void ConfigurationAttributesAndSwitchesAreSetAndRead()
         {
             IConfigurationManager configurationManager = Service.ConfigurationManager;
             Assert.True(configurationManager.SetConfigurationAttribute("Flag", true));
@@ -79,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_Settings()
+        public void SettingsAreReadCachedOrUncachedAndStored()
         {
             IKillerSettings settingsCached = Service.SettingsManager.GetSettings(true);
             IKillerSettings settingsUncached = Service.SettingsManager.GetSettings(false);
@@ -100,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_Categories()
+        public void CategoriesAreListedUpdatedAndCleared()
         {
             List<ICategoryInfo> listCategoryInfo = null;
             Assert.True(Service.CategoriesManager.GetCategoryList(ref listCategoryInfo));
@@ -119,7 +119,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_Rules()
+        public void ProcessAndDomainRulesAreListedMeasuredUpdatedAndCleared()
         {
             List<IProcessDomainInfo> listProcessDomainInfo = null;
             Assert.True(Service.RulesManager.GetProcessDomainlist(true, ref listProcessDomainInfo));
@@ -163,7 +163,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_Networks()
+        public void NetworksAndAdaptersAreListedAndTheirEventsRelayed()
         {
             INetworkManager networkManager = Service.NetworkManager;
             Assert.True(networkManager.RefreshCachedData());
@@ -224,7 +224,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_Service()
+        public void DriverStateServicesAndDiagnosticsAreRead()
         {
             ServiceState eDriverState;
             Assert.True(Service.ServiceManager.GetDriverState(out eDriverState));
@@ -240,7 +240,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_SpeedTest()
+        public void SpeedTestsRunAndCancel()
         {
             Service.NetworkManager.RefreshCachedData();
             INetworkInfo home = Service.NetworkManager.GetCurrentlyConnectedNetworkInfoList().Single();
@@ -271,7 +271,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L9_Profiles()
+        public void ProfileIsSetAndDataFilesDownloaded()
         {
             string strProfile;
             Assert.True(Service.ConfigurationFileManager.GetCurrentProfile(out strProfile));
@@ -284,7 +284,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L10_MultiInterface()
+        public void MultiInterfaceRoutingIsSetAndCleared()
         {
             IMultiInterfaceManager multiInterfaceManager = Service.MultiInterfaceManager;
             bool bEnabled;
@@ -319,7 +319,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L11_ActivityRules()
+        public void ActivityRulesAreSetRemovedAndCleared()
         {
             IActivityManager activityManager = Service.ActivityManager;
             bool bEnabled;
@@ -346,7 +346,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L12_GroupBoost()
+        public void GroupBoostActionsAreSetByPriorityAndCategory()
         {
             IGroupBoostManager groupBoostManager = Service.GroupBoostManager;
             GroupBoostState eState;

@@ -24,7 +24,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P1_VisibleWindowListsTheLog()
+        public void VisibleWindowListsTheLog()
         {
             Environment.SetEnvironmentVariable("TELEMETRY_ENDPOINT", _program.Endpoint);
             Form1 form = new Form1(true);
@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P1_OptionsResetSettingsTestServerAndHeartbeatInterval()
+        public void OptionsResetSettingsTestServerAndHeartbeatInterval()
         {
             string strPosted = null;
             HttpListener listener = new HttpListener();
@@ -67,7 +67,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P2_StartupTelemetry()
+        public void StartupTelemetry()
         {
             _program.Start();
             Assert.Equal(new[] { "OneTimePing", "Heartbeat" }, _program.WaitFor(n => n.Count >= 2));
@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P3_RegisteredMessagesBecomeEvents()
+        public void RegisteredMessagesBecomeEvents()
         {
             _program.Start();
             _program.WaitFor(n => n.Count >= 2);
@@ -118,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P4_ActivityMonitorReportsLimitChangeAndHighUsage()
+        public void ActivityMonitorReportsLimitChangeAndHighUsage()
         {
             _program.Start("secondsreportingfrequency=1");
             _program.WaitFor(n => n.Contains("Over90BandwidthPercentUsage"));
@@ -132,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P5_ClosingTheWindowEndsTheProgram()
+        public void ClosingTheWindowEndsTheProgram()
         {
             System.Diagnostics.Process process = _program.Start("visible=true");
             _program.WaitFor(n => n.Count >= 2);
@@ -142,7 +142,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P6_CorruptSettingsAreDeletedAndTheProgramStartsAgain()
+        public void CorruptSettingsAreDeletedAndTheProgramStartsAgain()
         {
             _program.Start("visible=true").WaitForExit(3000);
             _program.Dispose();
