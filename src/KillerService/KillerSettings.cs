@@ -53,14 +53,14 @@ namespace KillerService
 		private bool _bDomainNoRulePinned = false;
 		private bool _bShowAllApplicationsDomains = false;
 		private bool _bSortAscending = true;
-		private bool _bProcessesPrefixedWithOther = false;
-		private bool _bAutomaticPriorityMapping = true;
+		private bool _bProcessesPrefixedWithOther = _bProcessesPrefixedWithOther_DefaultValue;
+		private bool _bAutomaticPriorityMapping = _bAutomaticPriorityMapping_DefaultValue;
 		private int _iSortColumnNumber = 3;
-		private int _iDisplayItemLifeTimeCleanupDelay = 60;
-		private int _iMaxNumberTimesToDisplayUserNeedsBandwidthValues = 5;
-		private int _iNumberTimesDisplayedMultiInterfaceNotificationOnEnable = 0;
-		private int _iNumberTimesDisplayedMultiInterfaceNotificationOnPriorityChange = 0;
-		private string _strBrowserProcessesList = "chrome.exe,iexplore.exe,microsoftedge.exe,microsoftedgecp.exe,firefox.exe,safari.exe,opera.exe";
+		private int _iDisplayItemLifeTimeCleanupDelay = _iDisplayItemLifeTimeCleanupDelay_DefaultValue;
+		private int _iMaxNumberTimesToDisplayUserNeedsBandwidthValues = _iMaxNumberTimesToDisplayUserNeedsBandwidthValues_DefaultValue;
+		private int _iNumberTimesDisplayedMultiInterfaceNotificationOnEnable = _iNumberTimesDisplayedMultiInterfaceNotificationOnEnable_DefaultValue;
+		private int _iNumberTimesDisplayedMultiInterfaceNotificationOnPriorityChange = _iNumberTimesDisplayedMultiInterfaceNotificationOnPriorityChange_DefaultValue;
+		private string _strBrowserProcessesList = _strBrowserProcessesList_DefaultValue;
 		private Dictionary<string, int> _dictionaryNumberTimesDisplayedUserNeedsBandwidthValuesForANetwork = new Dictionary<string, int>();
 
 		/// <summary>
@@ -337,8 +337,7 @@ namespace KillerService
 		}
 
 		/// <summary>
-		/// Read-only here; the uncached path repeats the default false, matching
-		/// _bProcessesPrefixedWithOther_DefaultValue.
+		/// Read-only here.
 		/// </summary>
 		public bool ProcessesPrefixedWithOther
 		{
@@ -348,7 +347,7 @@ namespace KillerService
 				{
 					return _bProcessesPrefixedWithOther;
 				}
-				return GetConfigurationAttribute(_strProcessesPrefixedWithOther, false);
+				return GetConfigurationAttribute(_strProcessesPrefixedWithOther, _bProcessesPrefixedWithOther_DefaultValue);
 			}
 		}
 
@@ -360,7 +359,7 @@ namespace KillerService
                 {
                     return _bAutomaticPriorityMapping;
                 }
-                return GetConfigurationAttribute(_strAutomaticPriorityMapping, true);
+                return GetConfigurationAttribute(_strAutomaticPriorityMapping, _bAutomaticPriorityMapping_DefaultValue);
             }
 
             set
