@@ -227,13 +227,13 @@ namespace KillerService
                     // The connection point is looked up by the event interface's GUID. It has to
                     // match the one used in SetServiceEventListener.
                     Guid riid = typeof(_INetworkManagerEvents).GUID;
-                    IConnectionPoint ivb_pIConnectionPoint = null;
+                    IConnectionPoint pIConnectionPoint = null;
                     try
                     {
-                        icpc.FindConnectionPoint(ref riid, out ivb_pIConnectionPoint);
-                        if (ivb_pIConnectionPoint != null)
+                        icpc.FindConnectionPoint(ref riid, out pIConnectionPoint);
+                        if (pIConnectionPoint != null)
                         {
-                            ivb_pIConnectionPoint.Unadvise(_cookie_BWCServiceControllerEventSink);
+                            pIConnectionPoint.Unadvise(_cookie_BWCServiceControllerEventSink);
                         }
                     }
                     catch (Exception e)
@@ -267,10 +267,10 @@ namespace KillerService
                 IConnectionPointContainer icpc = _pINetworkManager as IConnectionPointContainer;
                 if (icpc != null)
                 {
-                    IConnectionPoint ivb_pIConnectionPoint;
+                    IConnectionPoint pIConnectionPoint;
                     Guid riid = typeof(_INetworkManagerEvents).GUID;
-                    icpc.FindConnectionPoint(ref riid, out ivb_pIConnectionPoint);
-                    if (ivb_pIConnectionPoint != null)
+                    icpc.FindConnectionPoint(ref riid, out pIConnectionPoint);
+                    if (pIConnectionPoint != null)
                     {
                         // The sink is created only after a connection point was found, so no
                         // unused sink is left behind.
@@ -279,7 +279,7 @@ namespace KillerService
                         _pBWCServiceControllerEventSink.NetworkInfoChangedEventHandler += NetworkInfoChangedCallback;
                         // Advise writes the cookie that ReleaseServiceEventListener later needs
                         // for Unadvise.
-                        ivb_pIConnectionPoint.Advise(_pBWCServiceControllerEventSink, out _cookie_BWCServiceControllerEventSink);
+                        pIConnectionPoint.Advise(_pBWCServiceControllerEventSink, out _cookie_BWCServiceControllerEventSink);
                     }
                 }
             }
@@ -419,7 +419,7 @@ namespace KillerService
             _bServiceConnected = false;
             try
             {
-                _pIBandwidthControlManager = (IBandwidthControlManager)new BandwidthControlManagerClass();
+                _pIBandwidthControlManager = new BandwidthControlManagerClass();
                 if (_pIBandwidthControlManager != null)
                 {
                     // Initialize must run before the factory manager is requested. Every other
@@ -2301,10 +2301,9 @@ namespace KillerService
             iCPUUsage = -1;
             lMemoryUsage = -1;
             // The last two outputs of the service call are received and discarded.
-            Int32 _, __;
             if (_pIGroupBoostManager != null)
             {
-                _pIGroupBoostManager.GetBoostedGroupActiveStastics(out iCPUUsage, out lMemoryUsage, out _, out __);
+                _pIGroupBoostManager.GetBoostedGroupActiveStastics(out iCPUUsage, out lMemoryUsage, out _, out _);
                 bSuccess = true;
             }
             return bSuccess;
