@@ -100,8 +100,7 @@ namespace SmartByteTelemetry
         /// <param name="dictMettaData"></param>
         private void LogMessage(DellTelemetryWrapper.eEventID eventId, Dictionary<string, string> dictMettaData)
         {
-            DateTime now = DateTime.Now;
-            string strOut = now.ToString();
+            string strOut = DateTime.Now.ToString();
             strOut =strOut + "     " + DellTelemetryWrapper.GetEventIDAsString(eventId);
             int i = 0;
             
@@ -114,7 +113,7 @@ namespace SmartByteTelemetry
                     // The visible log is therefore not byte-for-byte what was transmitted.
                     if (i++ > 0)
                         strOut += ",    ";
-                    strOut = strOut + kvp.Key.ToString() + " = " + kvp.Value.ToString();
+                    strOut = strOut + kvp.Key + " = " + kvp.Value;
                 }
             }
 

@@ -146,9 +146,9 @@ namespace SmartByteTelemetry
                                 List<ICategoryInfo> listCategoryInfo = new List<ICategoryInfo>();
                                 _IKillerNetworkService.CategoriesManager.GetCategoryList(ref listCategoryInfo);
 
-                                for (int i1 = 0; i1 < listCategoryInfo.Count; i1++)
+                                for (int i = 0; i < listCategoryInfo.Count; i++)
                                 {
-                                    ICategoryInfo categoryInfo = listCategoryInfo[i1];
+                                    ICategoryInfo categoryInfo = listCategoryInfo[i];
                                     if (categoryInfo != null)
                                     {
                                         // Entries are overwritten by name but never removed, so a
@@ -297,23 +297,23 @@ namespace SmartByteTelemetry
         private void UpdateDictionaryOfKnownProcessDomainInfos(List<IProcessDomainInfo> listProcessDomainInfo)
         {
             Dictionary<string, IProcessDomainInfo> dictionaryTemp = new Dictionary<string, IProcessDomainInfo>(_dictionaryNameToProcessDomainInfo);
-            for (int i1 = listProcessDomainInfo.Count - 1; i1 >= 0; i1--)
+            for (int i = listProcessDomainInfo.Count - 1; i >= 0; i--)
             {
-                IProcessDomainInfo processDomainInfo1Existing = null;
+                IProcessDomainInfo processDomainInfoExisting = null;
 
-                if (_dictionaryNameToProcessDomainInfo.TryGetValue(listProcessDomainInfo[i1].Name, out processDomainInfo1Existing))
+                if (_dictionaryNameToProcessDomainInfo.TryGetValue(listProcessDomainInfo[i].Name, out processDomainInfoExisting))
                 {
-                    UpdateItem(processDomainInfo1Existing, listProcessDomainInfo[i1]);
+                    UpdateItem(processDomainInfoExisting, listProcessDomainInfo[i]);
 
                     // we remove from temp dictionary because we found it in the new dictionary
                     // all that's left in the temp dictionary are old ones we need to remove from
                     // the current dictionary
-                    dictionaryTemp.Remove(listProcessDomainInfo[i1].Name);
+                    dictionaryTemp.Remove(listProcessDomainInfo[i].Name);
 
 
                 }
                 else
-                    _dictionaryNameToProcessDomainInfo.Add(listProcessDomainInfo[i1].Name, listProcessDomainInfo[i1]);
+                    _dictionaryNameToProcessDomainInfo.Add(listProcessDomainInfo[i].Name, listProcessDomainInfo[i]);
             }
             foreach (IProcessDomainInfo p in dictionaryTemp.Values)
             {
